@@ -1,0 +1,6 @@
+namespace Xrw {
+	public enum TOrientation {
+		XrwHorizontalOrientation,
+		XrwVerticalOrientation
+	}
+}
