@@ -121,11 +121,10 @@ namespace Xrw {
 		/// geometry. For n children there are n-1 dividers, and divider i lies between child i and
 		/// child i+1. A divider spans the gap between its neighbours minus one pixel on each side.
 		/// For example, a left child ending at x=99 and a right child starting at x=108 give a
-		/// divider at x=100 with width 108-99-2=7. With no children the count -1 reaches PannerData
-		/// and fails when the arrays are allocated.
+		/// divider at x=100 with width 108-99-2=7.
 		/// </summary>
 		private void CalculatePanerData () {
-			_pannerData = new PannerData (_children.Count - 1);
+			_pannerData = new PannerData (Math.Max (0, _children.Count - 1));
 			for (int i = 0; i < _children.Count - 1; i++) {
 				Rectangle left;
 				if (i == 0) {
