@@ -35,26 +35,28 @@ namespace Tests {
       start.RedirectStandardOutput = true;
       Process program = Process.Start(start);
       IntPtr display = X11lib.XOpenDisplay(null);
-      IntPtr top = IntPtr.Zero;
+      Func<IntPtr, IntPtr[]> children = window => XrwPanedTests.Children(display, window);
+      IntPtr top = IntPtr.Zero, hPaned = IntPtr.Zero;
+      // A horizontal paned of two panes, the right one a vertical paned of two panes.
       WaitFor(() => {
-        foreach (IntPtr window in XrwPanedTests.Children(display, X11lib.XDefaultRootWindow(display)))
+        foreach (IntPtr window in children(X11lib.XDefaultRootWindow(display)))
           if (XFetchName(display, window, out string name) != 0 && name == "UnleashListAndTree")
             top = window;
-        return top != IntPtr.Zero && XrwPanedTests.Children(display, top).Length == 1;
+        return top != IntPtr.Zero && children(top).Length == 1 && children(hPaned = children(top)[0]).Length == 2 && children(children(hPaned)[1]).Length == 2;
       });
-
-      // A horizontal paned of two panes, the right one a vertical paned of two panes.
-      IntPtr hPaned = XrwPanedTests.Children(display, top)[0];
-      Assert.Equal(2, XrwPanedTests.Children(display, hPaned).Length);
-      Assert.Equal(2, XrwPanedTests.Children(display, XrwPanedTests.Children(display, hPaned)[1]).Length);
 
       // A resize of the window lays the paned out again.
       XResizeWindow(display, top, 300, 200);
       X11lib.XWindowAttributes attributes = new X11lib.XWindowAttributes();
       WaitFor(() => X11lib.XGetWindowAttributes(display, hPaned, ref attributes) != 0 && attributes.width == 300 && attributes.height == 200);
 
-      // The window manager's close: a WM_PROTOCOLS client message of format 32 naming WM_DELETE_WINDOW.
-      long[] close = { X11lib.ClientMessage, 0, 0, 0, (long) top, (long) X11lib.XInternAtom(display, "WM_PROTOCOLS", false), 32, (long) X11lib.XInternAtom(display, "WM_DELETE_WINDOW", false), 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 };
+      // The window manager's close: an XClientMessageEvent, WM_PROTOCOLS of format 32 naming WM_DELETE_WINDOW.
+      long[] close = new long[24];
+      close[0] = X11lib.ClientMessage;
+      close[4] = (long) top;
+      close[5] = (long) X11lib.XInternAtom(display, "WM_PROTOCOLS", false);
+      close[6] = 32;
+      close[7] = (long) X11lib.XInternAtom(display, "WM_DELETE_WINDOW", false);
       XSendEvent(display, top, false, 0, close);
       XSync(display, false);
       Assert.True(program.WaitForExit(20000));
