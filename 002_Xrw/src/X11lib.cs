@@ -151,6 +151,9 @@ namespace X11 {
 		public static extern int XDefineCursor (IntPtr display, IntPtr window, IntPtr cursor);
 
 		[DllImport (LIB)]
+		public static extern int XFreeCursor (IntPtr display, IntPtr cursor);
+
+		[DllImport (LIB)]
 		public static extern int XNextEvent (IntPtr display, ref XEvent e);
 	}
 }

@@ -592,6 +592,7 @@ namespace Xrw {
 			if (_cursorChanged == true) {
 				IntPtr cursor = X11lib.XCreateFontCursor (_surface.Display, X11lib.CursorFontShape.XC_arrow);
 				X11lib.XDefineCursor (_surface.Display, _surface.Window, cursor);
+				X11lib.XFreeCursor (_surface.Display, cursor);
 				_cursorChanged = false;
 			}
 
@@ -635,12 +636,14 @@ namespace Xrw {
 						cursor = X11lib.XCreateFontCursor (_surface.Display, X11lib.CursorFontShape.XC_sb_v_double_arrow);
 					}
 					X11lib.XDefineCursor (_surface.Display, _surface.Window, cursor);
+					X11lib.XFreeCursor (_surface.Display, cursor);
 					_cursorChanged = true;
 				}
 			}
 			else if (_cursorChanged == true) {
 				IntPtr cursor = X11lib.XCreateFontCursor (_surface.Display, X11lib.CursorFontShape.XC_arrow);
 				X11lib.XDefineCursor (_surface.Display, _surface.Window, cursor);
+				X11lib.XFreeCursor (_surface.Display, cursor);
 				_cursorChanged = false;
 			}
 
