@@ -135,7 +135,7 @@ namespace Xrw {
 					if (_children[i].HasOwnWindow == true) {
 						X11lib.XWindowAttributes leftAttributes = new X11lib.XWindowAttributes ();
 						if (_children[i].GetWindowAttributes (ref leftAttributes) == true) {
-							left = new Rectangle ((int) leftAttributes.x, (int) leftAttributes.y, _children[i].AssignedSize.Width, _children[i].AssignedSize.Height);
+							left = new Rectangle (leftAttributes.x, leftAttributes.y, _children[i].AssignedSize.Width, _children[i].AssignedSize.Height);
 						}
 						else {
 							SimpleLog.LogLine (System.Diagnostics.TraceEventType.Error, "XrwPanned::CalculatePanerData () Unable to determine child " + (i + 1) + " window attributes.");
@@ -158,7 +158,7 @@ namespace Xrw {
 				if (_children[i + 1].HasOwnWindow == true) {
 					X11lib.XWindowAttributes rightAttributes = new X11lib.XWindowAttributes ();
 					if (_children[i + 1].GetWindowAttributes (ref rightAttributes) == true) {
-						right = new Rectangle ((int) rightAttributes.x, (int) rightAttributes.y, _children[i + 1].AssignedSize.Width, _children[i + 1].AssignedSize.Height);
+						right = new Rectangle (rightAttributes.x, rightAttributes.y, _children[i + 1].AssignedSize.Width, _children[i + 1].AssignedSize.Height);
 					}
 					else {
 						SimpleLog.LogLine (System.Diagnostics.TraceEventType.Error, "XrwPanned::CalculatePannerRectangles () Unable to determine child " + (i + 2) + " window attributes.");
@@ -600,7 +600,7 @@ namespace Xrw {
 		}
 
 		protected void HandleMotionDefault (XrwRectObj source, XrwMotionEvent e) {
-			Point eventPoint = new Point ((int) e.Event.x, (int) e.Event.y);
+			Point eventPoint = new Point (e.Event.x, e.Event.y);
 
 			int foundInPanner = -1;
 			if (_pannerData == null) {
@@ -652,7 +652,7 @@ namespace Xrw {
 			// push either one to or below its minimum is skipped entirely, not clamped.
 			// _lastProcessedPointerPosition is still updated below, so the skipped delta is lost
 			// and is not carried into the next motion event.
-			if (foundInPanner >= 0 && (int) e.Event.state == 256) {
+			if (foundInPanner >= 0 && e.Event.state == 256) {
 				if (_orientation == TOrientation.XrwHorizontalOrientation) {
 					int deltaX = eventPoint.X - _lastProcessedPointerPosition.X;
 					if (_pannerData.ChildrenMinSize[foundInPanner].Width < _pannerData.ChildrenArea[foundInPanner].Width + deltaX
