@@ -47,9 +47,7 @@ namespace Xrw {
 		public static XrwPaned NewHPanedWidget (XrwCore parent) {
 			Point assignedPosition = new Point (0, 0);
 			Size assignedSize = new Size (-1, -1);
-			XrwPaned paned = new XrwPaned (parent, true, ref assignedPosition, ref assignedSize);
-
-			return paned;
+			return new XrwPaned (parent, true, ref assignedPosition, ref assignedSize);
 		}
 
 		public static XrwPaned NewVPanedWidget (XrwCore parent) {
