@@ -192,7 +192,7 @@ namespace Xrw {
 		private void CalculateChildLayoutHPanned (Point assignedPosition, Size availableSize)	{
 			Point currentPoint = new Point (assignedPosition.X + _frameWidth, assignedPosition.Y + _frameWidth);
 			var childrenSizes = new System.Collections.Generic.List<ChildData> ();
-			int sizeContributors = 0, tallestChild = 0, totalChildrenWidth = 0, totalSiblingsWidth = 0, expanderContributors = 0, totalExpandedWidth = 0, shrinkContributors = 0;
+			int sizeContributors = 0, widestChild = 0, totalChildrenWidth = 0, totalSiblingsWidth = 0, expanderContributors = 0, totalExpandedWidth = 0, totalSlackWidth = 0;
 			for (int i = 0; i < _children.Count; i++) {
 				Size childSize = _children[i].AssignedSize;
 				if (childSize.Width <= 0 || childSize.Height <= 0) {
@@ -207,15 +207,15 @@ namespace Xrw {
 				if (_children[i].ExpandToAvailableWidth == true) {
 					++expanderContributors;
 					totalExpandedWidth += childSize.Width;
-					shrinkContributors += childSize.Width - _children[i].MinimumSize ().Width;
+					totalSlackWidth += childSize.Width - _children[i].MinimumSize ().Width;
 				}
 
 				totalChildrenWidth += childSize.Width;
 				if (i > 0)
 					totalChildrenWidth += _horzSpacing;
 
-				if (tallestChild < childSize.Width)
-					tallestChild = childSize.Width;
+				if (widestChild < childSize.Width)
+					widestChild = childSize.Width;
 			}
 
 			// Extra width is shared out only when the content fits and something wants to expand.
@@ -223,7 +223,7 @@ namespace Xrw {
 			// first test gave 0.
 			int widthForExpanders = (availableSize.Width - _frameWidth - _frameWidth <= totalChildrenWidth) || (expanderContributors <= 0 && totalSiblingsWidth <= 0) ? 0 : (availableSize.Width - totalChildrenWidth - _frameWidth - _frameWidth);
 			widthForExpanders -= PANE_WIDTH * (_children.Count - 1);
-			int spaceForExpandMaxSiblings = Math.Min (widthForExpanders, tallestChild * sizeContributors - totalSiblingsWidth);
+			int spaceForExpandMaxSiblings = Math.Min (widthForExpanders, widestChild * sizeContributors - totalSiblingsWidth);
 			if (spaceForExpandMaxSiblings < 0) {
 				spaceForExpandMaxSiblings = 0;
 			}
@@ -243,7 +243,7 @@ namespace Xrw {
 				ChildData childData = childrenSizes[i];
 
 				if (childData.Widget.ExpandToMaxSiblingWidth == true) {
-					int increase = Math.Min (spaceForExpandMaxSiblings, tallestChild - childData.PreferredSize.Width);
+					int increase = Math.Min (spaceForExpandMaxSiblings, widestChild - childData.PreferredSize.Width);
 					childData.PreferredSize.Width += increase;
 					spaceForExpandMaxSiblings -= increase;
 				}
@@ -264,7 +264,7 @@ namespace Xrw {
 						childData.PreferredSize.Width += increase;
 						remainingSpaceForExpanders -= increase;
 					}
-					if (remainingSpaceForAvailableWidth < 0 && shrinkContributors > 0) {
+					if (remainingSpaceForAvailableWidth < 0 && totalSlackWidth > 0) {
 						int decrease = 0;
 						if (expanderContributors == 1) {
 							decrease = remainingSpaceForExpanders;
@@ -274,7 +274,7 @@ namespace Xrw {
 							// For example, an overflow of -30 with a child slack of 20 out of 60
 							// in total gives -10. The result is then clamped so the child never
 							// drops below its minimum.
-							decrease = remainingSpaceForAvailableWidth * (childData.PreferredSize.Width - minWidth) / shrinkContributors;
+							decrease = remainingSpaceForAvailableWidth * (childData.PreferredSize.Width - minWidth) / totalSlackWidth;
 						}
 						if (childData.PreferredSize.Width + decrease < minWidth)
 							decrease = minWidth - childData.PreferredSize.Width;
@@ -305,7 +305,7 @@ namespace Xrw {
 		private void CalculateChildLayoutVPanned (Point assignedPosition, Size availableSize)	{
 			Point currentPoint = new Point (assignedPosition.X + _frameWidth, assignedPosition.Y + _frameWidth);
 			var childrenSizes = new System.Collections.Generic.List<ChildData> ();
-			int sizeContributors = 0, tallestChild = 0, totalChildrenHeight = 0, totalSiblingsHeight = 0, expanderContributors = 0, totalExpandedHeight = 0, shrinkContributors = 0;
+			int sizeContributors = 0, tallestChild = 0, totalChildrenHeight = 0, totalSiblingsHeight = 0, expanderContributors = 0, totalExpandedHeight = 0, totalSlackHeight = 0;
 			for (int i = 0; i < _children.Count; i++) {
 				Size childSize = _children[i].AssignedSize;
 				if (childSize.Width <= 0 || childSize.Height <= 0) {
@@ -320,7 +320,7 @@ namespace Xrw {
 				if (_children[i].ExpandToAvailableHeight == true) {
 					++expanderContributors;
 					totalExpandedHeight += childSize.Height;
-					shrinkContributors += childSize.Height - _children[i].MinimumSize ().Height;
+					totalSlackHeight += childSize.Height - _children[i].MinimumSize ().Height;
 				}
 
 				totalChildrenHeight += childSize.Height;
@@ -371,13 +371,13 @@ namespace Xrw {
 						childData.PreferredSize.Height += increase;
 						remainingSpaceForExpanders -= increase;
 					}
-					if (remainingSpaceForAvailableHeight < 0 && shrinkContributors > 0) {
+					if (remainingSpaceForAvailableHeight < 0 && totalSlackHeight > 0) {
 						int decrease = 0;
 						if (expanderContributors == 1) {
 							decrease = remainingSpaceForExpanders;
 						}
 						else {
-							decrease = remainingSpaceForAvailableHeight * (childData.PreferredSize.Height - minHeight) / shrinkContributors;
+							decrease = remainingSpaceForAvailableHeight * (childData.PreferredSize.Height - minHeight) / totalSlackHeight;
 						}
 						if (childData.PreferredSize.Height + decrease < minHeight)
 							decrease = minHeight - childData.PreferredSize.Height;
@@ -605,18 +605,18 @@ namespace Xrw {
 				CalculatePanerData ();
 			}
 
-			Size epsillon;
+			Size epsilon;
 			if (_orientation == TOrientation.XrwHorizontalOrientation) {
-				epsillon = new Size (16, 0);
+				epsilon = new Size (16, 0);
 			}
 			else {
-				epsillon = new Size (0, 16);
+				epsilon = new Size (0, 16);
 			}
 			for (int i = 0; i < _pannerData.Areas.Length; i++) {
 				// The hit area is widened by 16 pixels across the divider only, because the
 				// painted divider can be very thin. The first matching divider wins when widened
 				// areas overlap.
-				if (_pannerData.Areas[i].FuzzyContained (eventPoint, epsillon)) {
+				if (_pannerData.Areas[i].FuzzyContained (eventPoint, epsilon)) {
 					foundInPanner = i;
 					break;
 				}
