@@ -121,7 +121,7 @@ namespace Xrw {
 		/// For example, a left child ending at x=99 and a right child starting at x=108 give a
 		/// divider at x=100 with width 108-99-2=7.
 		/// </summary>
-		private void CalculatePanerData () {
+		private void CalculatePannerData () {
 			_pannerData = new PannerData (Math.Max (0, _children.Count - 1));
 			for (int i = 0; i < _children.Count - 1; i++) {
 				Rectangle left;
@@ -136,7 +136,7 @@ namespace Xrw {
 							left = new Rectangle (leftAttributes.x, leftAttributes.y, _children[i].AssignedSize.Width, _children[i].AssignedSize.Height);
 						}
 						else {
-							SimpleLog.LogLine (System.Diagnostics.TraceEventType.Error, "XrwPanned::CalculatePanerData () Unable to determine child " + (i + 1) + " window attributes.");
+							SimpleLog.LogLine (System.Diagnostics.TraceEventType.Error, "XrwPanned::CalculatePannerData () Unable to determine child " + (i + 1) + " window attributes.");
 							left = new Rectangle (0, 0, 16, 16);
 						}
 					}
@@ -159,7 +159,7 @@ namespace Xrw {
 						right = new Rectangle (rightAttributes.x, rightAttributes.y, _children[i + 1].AssignedSize.Width, _children[i + 1].AssignedSize.Height);
 					}
 					else {
-						SimpleLog.LogLine (System.Diagnostics.TraceEventType.Error, "XrwPanned::CalculatePannerRectangles () Unable to determine child " + (i + 2) + " window attributes.");
+						SimpleLog.LogLine (System.Diagnostics.TraceEventType.Error, "XrwPanned::CalculatePannerData () Unable to determine child " + (i + 2) + " window attributes.");
 						right = new Rectangle (0, 0, 16, 16);
 					}
 				}
@@ -297,7 +297,7 @@ namespace Xrw {
 
 				GeometryManagerAccess.SetAssignedGeometry (childData.Widget, currentPoint, childData.PreferredSize);
 				// Each step advances by the spacing plus PANE_WIDTH, which leaves the gap that
-				// CalculatePanerData later treats as the divider.
+				// CalculatePannerData later treats as the divider.
 				currentPoint.X += childData.PreferredSize.Width + _horzSpacing + PANE_WIDTH;
 			}
 		}
@@ -561,7 +561,7 @@ namespace Xrw {
 			// The divider cache is rebuilt here after each layout, so that painting uses the
 			// current child positions.
 			if (_pannerData == null) {
-				CalculatePanerData ();
+				CalculatePannerData ();
 			}
 
 			for (int i = 0; i < _pannerData.Areas.Length; i++) {
@@ -602,7 +602,7 @@ namespace Xrw {
 
 			int foundInPanner = -1;
 			if (_pannerData == null) {
-				CalculatePanerData ();
+				CalculatePannerData ();
 			}
 
 			Size epsilon;
